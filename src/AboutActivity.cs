@@ -34,7 +34,7 @@ namespace AirScreen
         protected override void OnCreate(Bundle bundle)
         {
             base.OnCreate(bundle);
-            SetContentView(Resource.Layout.About_Screen);
+            SetContentView(Resource.Layout.About);
 
             try
             {
@@ -136,7 +136,7 @@ namespace AirScreen
 
                 // Reloading the layout replaces every view, so the fields must be looked up again
                 // and the Close handler attached to the new button.
-                SetContentView(Resource.Layout.About_Screen);
+                SetContentView(Resource.Layout.About);
 
                 //View Interface
                 SetFindView();

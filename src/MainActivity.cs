@@ -30,7 +30,7 @@ namespace AirScreen
     [Activity(Label = "AirScreen", MainLauncher = true, Icon = "@drawable/AirScreen_Icon"
         , ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
 
-    public class MainActivity : Activity
+    public class MainActivity : Android.App.Activity
     {
         #region クラス変数
         
@@ -97,16 +97,22 @@ namespace AirScreen
             public string strAdapterName;
             public IPAddress IPAddress;
         }
+
+        public enum enum_TCP
+        {
+            enum_TCP_UDP_Client = 10,
+            enum_UDP_Server = 11
+        }
         #endregion
 
         #region Activity
         /// <summary>
         /// Activity　破棄イベント
         /// </summary>
-        /// <param name="bundle"></param>
-        protected void onDestroy(Bundle bundle)
+        protected override void OnDestroy()
         {
             int i = 0;
+            base.OnDestroy();
             try
             {
                 mbolProgramFinish = true;
@@ -291,7 +297,7 @@ namespace AirScreen
 
                 // The pool holds one stream, so a new chime cuts off one that is still playing.
                 soundPlayer_Signal = new SoundPool(1, Android.Media.Stream.Music, 0);
-                mintSoundID = soundPlayer_Signal.Load(this, Resource.Raw.Signal, 1);
+                mintSoundID = soundPlayer_Signal.Load(this, Resource.Raw.buzzer, 1);
 
                 audioManager = (AudioManager)GetSystemService(Context.AudioService);
 
@@ -396,23 +402,23 @@ namespace AirScreen
         {
             try
             {
-                btnSignal_Red = FindViewById<Button>(Resource.Id.buttonSignal_Red);
-                btnSignal_Yellow = FindViewById<Button>(Resource.Id.buttonSignal_Yellow);
-                btnSignal_Green = FindViewById<Button>(Resource.Id.buttonSignal_Green);
-                btnSetting = FindViewById<Button>(Resource.Id.buttonSetting);
-                btnAbout = FindViewById<Button>(Resource.Id.buttonAbout);
+                btnSignal_Red = FindViewById<Button>(Resource.Id.btnSignal_Red);
+                btnSignal_Yellow = FindViewById<Button>(Resource.Id.btnSignal_Yellow);
+                btnSignal_Green = FindViewById<Button>(Resource.Id.btnSignal_Green);
+                btnSetting = FindViewById<Button>(Resource.Id.btnSetting);
+                btnAbout = FindViewById<Button>(Resource.Id.btnAbout);
 
-                txtStatus_FrameRate = FindViewById<TextView>(Resource.Id.StatusFrameRate);
-                txtStatus_ImageSize = FindViewById<TextView>(Resource.Id.StatusImageSize);
-                txtStatus_HostStatus = FindViewById<TextView>(Resource.Id.StatusHostStatus);
-                txtStatus_HostAddress = FindViewById<TextView>(Resource.Id.StatusHostAddress);
-                txtStatus_HostPort = FindViewById<TextView>(Resource.Id.StatusHostPort);
+                txtStatus_FrameRate = FindViewById<TextView>(Resource.Id.txtStatus_Rate);
+                txtStatus_ImageSize = FindViewById<TextView>(Resource.Id.txtStatus_ImageSize);
+                txtStatus_HostStatus = FindViewById<TextView>(Resource.Id.txtStatus_HostStatus);
+                txtStatus_HostAddress = FindViewById<TextView>(Resource.Id.txtStatus_HostAddress);
+                txtStatus_HostPort = FindViewById<TextView>(Resource.Id.txtStatus_HostPort);
 
-                imgAirScreen = FindViewById<ImageView>(Resource.Id.imageView);
+                imgAirScreen = FindViewById<ImageView>(Resource.Id.imgAirScreen);
       
-                flipper = FindViewById<ViewFlipper>(Resource.Id.flipper);
-                layout_Flipper = FindViewById<LinearLayout>(Resource.Id.layout_flipper);
-                layout_Image = FindViewById<LinearLayout>(Resource.Id.layout_Image);
+                flipper = FindViewById<ViewFlipper>(Resource.Id.viewFlipper);
+                layout_Flipper = FindViewById<LinearLayout>(Resource.Id.linearLayout_Flipper);
+                layout_Image = FindViewById<LinearLayout>(Resource.Id.linearLayout_Image);
 
             }
             catch (Exception ex)
@@ -662,13 +668,13 @@ namespace AirScreen
                 /* ヘッダ */
                 switch (btn.Id)
                 {
-                    case Resource.Id.buttonSignal_Green:
+                    case Resource.Id.btnSignal_Green:
                         bytSendData[1] = (byte)150;
                         break;
-                    case Resource.Id.buttonSignal_Yellow:
+                    case Resource.Id.btnSignal_Yellow:
                         bytSendData[1] = (byte)151;
                         break;
-                    case Resource.Id.buttonSignal_Red:
+                    case Resource.Id.btnSignal_Red:
                         bytSendData[1] = (byte)152;
                         break;
                 }
