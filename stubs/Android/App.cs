@@ -90,9 +90,6 @@ namespace Android.App
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which) => Which = which;
-
-        public int Which { get; }
     }
 
     /// <summary>Shown as a line on standard output; Device.PressOk presses its positive button.</summary>

@@ -72,7 +72,10 @@ namespace Android.App
 
             Invoke(() =>
             {
-                mlstEvent.Clear();
+                lock (mlstEvent)
+                {
+                    mlstEvent.Clear();
+                }
                 mdlgShown = null;
                 Configuration.Orientation = Orientation.Portrait;
                 Launch(new Intent(null, typLauncher), null, -1);
@@ -123,7 +126,7 @@ namespace Android.App
             {
                 AlertDialog dialog = mdlgShown ?? throw new InvalidOperationException("no dialog is shown");
                 mdlgShown = null;
-                dialog.mPositive?.Invoke(dialog, new DialogClickEventArgs(-1));
+                dialog.mPositive?.Invoke(dialog, new DialogClickEventArgs());
             });
         }
 
@@ -140,7 +143,10 @@ namespace Android.App
                 {
                     sb.AppendLine("dialog: " + mdlgShown.mstrTitle + " / " + mdlgShown.mstrMessage + " [" + mdlgShown.mstrPositive + "]");
                 }
-                mlstEvent.ForEach(e => sb.AppendLine(e));
+                lock (mlstEvent)
+                {
+                    mlstEvent.ForEach(e => sb.AppendLine(e));
+                }
                 return sb.ToString();
             });
         }

@@ -108,6 +108,7 @@ namespace AirScreen.Tests
                 byte[] bytMessage = app.Receive(d => d[0] == 0x02);
                 Assert.Equal(new byte[] { 0x02, 151, 0x04 }, bytMessage);
 
+                Thread.Sleep(300);
                 app.SendToApp(bytMessage);
                 AppSession.WaitFor("background=#FFFFFF00");
                 Thread.Sleep(300);
