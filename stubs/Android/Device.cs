@@ -112,8 +112,7 @@ namespace Android.App
             Invoke(() =>
             {
                 Configuration.Orientation = Configuration.Orientation == Orientation.Portrait ? Orientation.Landscape : Orientation.Portrait;
-                Top.OnConfigurationChanged(Configuration);
-                Top.mOrientation_Seen = Configuration.Orientation;
+                ApplyConfiguration();
             });
         }
 
@@ -230,13 +229,24 @@ namespace Android.App
                 {
                     _Activity.mactCaller.OnActivityResult(_Activity.mintRequestCode, _Activity.mResultCode, _Activity.mintentResult);
                 }
-                // An activity that handles rotation itself hears of a turn made while it was hidden.
-                if (mlstActivity.Count != 0 && Top.mOrientation_Seen != Configuration.Orientation)
+                if (mlstActivity.Count != 0)
                 {
-                    Top.mOrientation_Seen = Configuration.Orientation;
-                    Top.OnConfigurationChanged(Configuration);
+                    ApplyConfiguration();
                 }
             });
+        }
+
+        /// <summary>
+        /// The top activity hears of a turn it has not seen yet: at once, or, when the turn was made
+        /// while it was hidden, once it is on top again.
+        /// </summary>
+        private static void ApplyConfiguration()
+        {
+            if (Top.mOrientation_Seen != Configuration.Orientation)
+            {
+                Top.mOrientation_Seen = Configuration.Orientation;
+                Top.OnConfigurationChanged(Configuration);
+            }
         }
 
         internal static void Record(string _Event)
@@ -262,6 +272,12 @@ namespace Android.App
         internal static string ResourceName(object _App, string _Group, int _Value)
         {
             return ResourceGroup(_App, _Group).GetFields().First(f => (int)f.GetValue(null) == _Value).Name;
+        }
+
+        /// <summary>The app's resource id for a name, from its Resource class.</summary>
+        private static int ResourceValue(object _App, string _Group, string _Name)
+        {
+            return (int)ResourceGroup(_App, _Group).GetField(_Name).GetValue(null);
         }
 
         private static Type ResourceGroup(object _App, string _Group)
@@ -294,7 +310,7 @@ namespace Android.App
             string strId = (string)_Element.Attribute(mxnsAndroid + "id");
             if (strId != null)
             {
-                view.Id = (int)ResourceGroup(_Activity, "Id").GetField(strId.Substring("@+id/".Length)).GetValue(null);
+                view.Id = ResourceValue(_Activity, "Id", strId.Substring("@+id/".Length));
             }
             if (view is TextView txt)
             {
@@ -315,8 +331,7 @@ namespace Android.App
 
         private static T FindView<T>(string _IdName) where T : View
         {
-            int intId = (int)ResourceGroup(Top, "Id").GetField(_IdName).GetValue(null);
-            return Top.FindViewById<T>(intId) ?? throw new ArgumentException("no " + typeof(T).Name + " " + _IdName + " on the screen");
+            return Top.FindViewById<T>(ResourceValue(Top, "Id", _IdName)) ?? throw new ArgumentException("no " + typeof(T).Name + " " + _IdName + " on the screen");
         }
 
         private static void Describe(Activity _Activity, View _View, StringBuilder _sb)

@@ -27,9 +27,10 @@ namespace AirScreen.Tests
                 Device.SetText("txtLocalPortNo", intNewLocalPort.ToString());
                 Device.Click("btnSave");
 
-                string strScreen = AppSession.WaitFor("== MainActivity ==(.|\n)*txtStatus_HostPort text=\"" + intNewHostPort + "\"(.|\n)*toast: Setting Data Save");
-                Assert.Contains("\"LocalPortNo\":" + intNewLocalPort, AppSession.ReadPref());
-                Assert.Contains("\"HostPortNo\":" + intNewHostPort, AppSession.ReadPref());
+                AppSession.WaitFor("== MainActivity ==(.|\n)*txtStatus_HostPort text=\"" + intNewHostPort + "\"(.|\n)*toast: Setting Data Save");
+                string strPref = AppSession.ReadPref();
+                Assert.Contains("\"LocalPortNo\":" + intNewLocalPort, strPref);
+                Assert.Contains("\"HostPortNo\":" + intNewHostPort, strPref);
 
                 IPEndPoint ipFrom = null;
                 newHost.Client.ReceiveTimeout = 5000;
