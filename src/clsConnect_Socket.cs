@@ -184,11 +184,9 @@ namespace AirScreen
         {
             try
             {
-                //----- スレッド強制終了 -----
+                //----- スレッド終了(下のソケットClose で受信が止まりスレッドが終了する) -----
                 if (threadDeviceCheck != null)
                 {
-                    //次に予約されている実行を中止
-                    threadDeviceCheck.Abort();
                     threadDeviceCheck = null;
                 }
 

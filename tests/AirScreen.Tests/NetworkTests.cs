@@ -134,6 +134,22 @@ namespace AirScreen.Tests
         }
 
         [Fact]
+        public void Connection_EndedReceiveThreadIsDroppedAndReconnected()
+        {
+            using (AppSession app = new AppSession())
+            {
+                AppSession.WaitFor("txtStatus_HostStatus text=\"Connect\"");
+
+                app.SendToApp();
+                AppSession.WaitFor("txtStatus_HostStatus text=\"(Error|Disconnect)\"");
+                AppSession.WaitFor("txtStatus_HostStatus text=\"Connect\"");
+
+                app.SendToApp(0x02, 152, 0x04);
+                AppSession.WaitFor("linearLayout_Flipper background=#FFFF0000");
+            }
+        }
+
+        [Fact]
         public void Connection_HeldLocalPortFailsAndIsRetriedUntilFree()
         {
             int intPort = AppSession.FreePort();
