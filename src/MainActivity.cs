@@ -88,6 +88,7 @@ namespace AirScreen
         private int mintSoundID;
         private SoundPool soundPlayer_Signal;
         private AudioManager audioManager;
+        private WifiManager.MulticastLock multicastLock;
 
         #endregion
 
@@ -949,6 +950,9 @@ namespace AirScreen
             IPEndPoint localEndPoint = null;
             IPAddress IP = IPAddress.Any;
 
+            // The status tick and the UI thread both replace the socket, so each replacement runs
+            // whole under the send lock.
+            lock (ThreadSafeLock_SocketSend)
             try
             {
                 UDP_ConnectionDisconnect();
@@ -956,8 +960,8 @@ namespace AirScreen
                 /* MultiCast対応 */
                 WifiManager Manager = (WifiManager)GetSystemService(Context.WifiService);
                 // A multicast lock is needed on Android Wi-Fi, or multicast packets addressed to
-                // this device are filtered out.
-                WifiManager.MulticastLock multicastLock = Manager.CreateMulticastLock("AirScreen");
+                // this device are filtered out. It is held with the socket and released with it.
+                multicastLock = Manager.CreateMulticastLock("AirScreen");
                 multicastLock.SetReferenceCounted(true);
                 multicastLock.Acquire();
 
@@ -1000,6 +1004,7 @@ namespace AirScreen
         /// </summary>
         private void UDP_ConnectionDisconnect()
         {
+            lock (ThreadSafeLock_SocketSend)
             try
             {
                 if (socket != null)
@@ -1008,6 +1013,12 @@ namespace AirScreen
 
                     socket.Dispose();
                     socket = null;
+                }
+
+                if (multicastLock != null)
+                {
+                    multicastLock.Release();
+                    multicastLock = null;
                 }
             }
             catch(Exception ex)
@@ -1089,6 +1100,10 @@ namespace AirScreen
 
                                     // Because of the 100 ms sleep above, the running callback has
                                     // time to finish before the replacement timer starts.
+                                    if (mbmpGetImage != null)
+                                    {
+                                        mbmpGetImage.Dispose();
+                                    }
                                     mbmpGetImage = Bitmap.CreateBitmap(width, height, Bitmap.Config.Rgb565);
 
                                     mbolThreadTimer_StopFlg = true;
@@ -1125,13 +1140,18 @@ namespace AirScreen
                                 Array.ConstrainedCopy(bytSocketData_Image, 10, bytDecodeData, 0, intDataSize);
 
                                 // Decoding runs under this lock, and the result replaces
-                                // mbmpGetImage. The UI thread reads that field when it sets the
-                                // image.
+                                // mbmpGetImage, whose previous bitmap is then disposed. The UI
+                                // thread reads that field when it sets the image.
                                 lock (ThreadSafeLock_ImageGet)
                                 {
                                     MemoryStream ms = new MemoryStream(bytDecodeData);
+                                    Bitmap bmpPrevious = mbmpGetImage;
 
                                     mbmpGetImage = BitmapFactory.DecodeStream(ms);
+                                    if (bmpPrevious != null)
+                                    {
+                                        bmpPrevious.Dispose();
+                                    }
                                     
                                     ms.Close();
                                 }

@@ -43,7 +43,7 @@ namespace AirScreen
         RequestedOrientation = ScreenOrientation.FullSensor;
 
         // If the extra is missing or of another type, setting is null and the field fill below
-        // throws, leaving the fields empty; Save then fails and only closes.
+        // throws, leaving the fields empty; Save then fails and the screen stays open.
         setting = Intent.GetParcelableExtra("setting") as clsSettingData;
 
         SetFindView();
@@ -141,8 +141,8 @@ namespace AirScreen
       try
       {
         setting.HostAddress = txtHostAddress.Text;
-        // Int32.Parse throws on empty or non-numeric text, which skips SetResult; the fields
-        // already assigned above stay changed on the shared object.
+        // Int32.Parse throws on empty or non-numeric text, which skips SetResult and Finish: the
+        // screen stays open with the entered text, and the next Save assigns every field again.
         setting.HostPortNo = Int32.Parse(txtHostPortNo.Text);
         setting.MulticastAddress = txtMulticastAddress.Text;
         setting.LocalPortNo = Int32.Parse(txtLocalPortNo.Text);
@@ -150,16 +150,12 @@ namespace AirScreen
         Intent resultIntent = new Intent();
         resultIntent.PutExtra("setting", setting);
         SetResult(Result.Ok, resultIntent);
+        Finish();
       }
       catch (Exception ex)
       {
+        Toast.MakeText(this, "Setting Data Error. Please Port No Check", ToastLength.Long).Show();
         Log.Error("AirScreen", "Event_Click_Save Error. ex:" + ex.Message.ToString() + ", StackTrace:" + ex.StackTrace);
-      }
-      finally
-      {
-        // Finish runs even when parsing fails, so an unparsable port closes the screen without
-        // setting Ok; the caller then sees whatever result was set before, by default Canceled.
-        Finish();
       }
     }
 
@@ -168,7 +164,8 @@ namespace AirScreen
       try
       {
         Intent resultIntent = new Intent();
-        // Cancel returns the object as received, so the caller gets the unedited values.
+        // Cancel returns the object with Canceled, which the caller does not apply, so the values
+        // stay as they were even after a failed Save.
         resultIntent.PutExtra("setting", setting);
         SetResult(Result.Canceled, resultIntent);
       }

@@ -84,7 +84,11 @@ namespace AirScreen
                 //リソースを破棄する
                 if (disposing == true)
                 {
-                    //マネージ
+                    //マネージ(切断されていないソケットは閉じて受信スレッドを終了させる)
+                    if (client_udp != null)
+                    {
+                        DisConnectStart();
+                    }
                     threadDeviceCheck = null;
                     mbytGetDataBuffer = null;
                     mQueue_SocketData = null;
@@ -146,6 +150,10 @@ namespace AirScreen
                 }
                 //Socketの全データ送信の制限時間の定義
                 client_udp.Client.SendTimeout = 1000;
+
+                //----- 通信用のフラグを立てる -----
+                mbolClient_ConnectFlg = true;
+                mbolServer_ConnectFlg = true;
 
                 return 1;
             }
@@ -323,6 +331,12 @@ namespace AirScreen
                     byte[] _Data = client_udp.Receive(ref remote_udp);
                     Log.Info("Socket_Connect", "Data Receive. Address:" + remote_udp.Address + ", Port:" + remote_udp.Port);
 
+                    //接続中の空データは読み捨てる(切断処理で閉じたソケットが返す空データは、下の判定で例外となり受信を終了する)
+                    if (_Data.Length == 0 && threadDeviceCheck != null)
+                    {
+                        continue;
+                    }
+
                     if (mbytCutCharacter != 0)
                     {
                         if (_Data[0] == 1) //画像データは、Header情報に判定用情報を追加する(1とか)
@@ -354,6 +368,7 @@ namespace AirScreen
                             mQueue_SocketData_Image.TryDequeue(out byt);
                         }
                     }
+                    mbolClient_ConnectFlg = false;
                     mbolServer_ConnectFlg = false;
                     break;
                 }
@@ -376,6 +391,7 @@ namespace AirScreen
                             mQueue_SocketData_Image.TryDequeue(out byt);
                         }
                     }
+                    mbolClient_ConnectFlg = false;
                     mbolServer_ConnectFlg = false;
                     break;
                 }
@@ -471,12 +487,13 @@ namespace AirScreen
                     mlstImageData[intContinuousIndex].bytImageData[1] = _Data[1];
                     mlstImageData[intContinuousIndex].bytImageData[2] = _Data[2];
                     mlstImageData[intContinuousIndex].bytImageData[3] = _Data[3];
-                    mlstImageData[intContinuousIndex].bytImageData[4]++;
 
                     mintNowImageIndex = _Data[4] - 100;
 
+                    //未受信のパケットのみ受信数を数える(再送・重複パケットは数えない)
                     if (mlstImageData[intContinuousIndex].bytImageData[(mintNowImageIndex * intPacketSize) + 10] == (byte)0)
                     {
+                        mlstImageData[intContinuousIndex].bytImageData[4]++;
                         if (mintNowImageIndex == 0)
                         {
                             mlstImageData[intContinuousIndex].bolDataSet_First = true;

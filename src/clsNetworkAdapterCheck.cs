@@ -49,21 +49,22 @@ namespace AirScreen
                             {
                                 if (address.Address.AddressFamily == AddressFamily.InterNetwork)
                                 {
-                                    // If an adapter has several IPv4 addresses, the last one wins.
+                                    // If an adapter has several IPv4 addresses, the first one is
+                                    // listed, as Get_NetworkAdaputerAddress takes it.
                                     _address[index] = address.Address;
                                     found = true;
+                                    break;
                                 }
                             }
 
                             // IPv4使用可能なAdapterはAdapterNameを格納
+                            // The index advances only when an IPv4 address was found, so no
+                            // entry is left without a name and an address.
                             if(found)
                             {
                                 _AdapterName[index] = adapter.Name;
+                                index++;
                             }
-
-                            // The index advances even when no IPv4 address was found, which leaves
-                            // a null name and null address at that position.
-                            index++;
 
                             // Stops at 10 entries so the fixed arrays are never overrun.
                             if(10 <= index)
@@ -121,8 +122,7 @@ namespace AirScreen
                                 {
                                     if (address.Address.AddressFamily == AddressFamily.InterNetwork)
                                     {
-                                        // The first IPv4 address is taken, unlike the listing,
-                                        // which keeps the last one.
+                                        // The first IPv4 address is taken, as in the listing.
                                         ipAdderess = address.Address;
                                         break;
                                     }

@@ -37,6 +37,9 @@ namespace Android.App
         /// <summary>The ringer mode that AudioManager reports: Normal unless a test sets it.</summary>
         public static RingerMode RingerMode = RingerMode.Normal;
 
+        /// <summary>How many Wi-Fi multicast locks are held on the device.</summary>
+        public static int MulticastLocksHeld;
+
         #endregion
 
         static Device()

@@ -114,16 +114,37 @@ namespace Android.Net.Wifi
     {
         public MulticastLock CreateMulticastLock(string tag) => new MulticastLock();
 
-        /// <summary>Only records that it is held.</summary>
+        /// <summary>Only records that it is held, and counts the device's held locks in Device.MulticastLocksHeld.</summary>
         public class MulticastLock : Java.Lang.Object
         {
-            public bool IsHeld { get; private set; }
+            private int mintCount;
+
+            public bool IsHeld => mintCount > 0;
 
             public void SetReferenceCounted(bool refCounted)
             {
             }
 
-            public void Acquire() => IsHeld = true;
+            public void Acquire()
+            {
+                if (mintCount++ == 0)
+                {
+                    System.Threading.Interlocked.Increment(ref Device.MulticastLocksHeld);
+                }
+            }
+
+            /// <summary>As on Android, a release of a lock that is not held throws.</summary>
+            public void Release()
+            {
+                if (mintCount == 0)
+                {
+                    throw new InvalidOperationException("MulticastLock under-locked");
+                }
+                if (--mintCount == 0)
+                {
+                    System.Threading.Interlocked.Decrement(ref Device.MulticastLocksHeld);
+                }
+            }
         }
     }
 }

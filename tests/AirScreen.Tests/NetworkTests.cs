@@ -134,18 +134,16 @@ namespace AirScreen.Tests
         }
 
         [Fact]
-        public void Connection_EndedReceiveThreadIsDroppedAndReconnected()
+        public void Connection_EmptyDatagramLeavesTheReceiveThreadRunning()
         {
             using (AppSession app = new AppSession())
             {
                 AppSession.WaitFor("txtStatus_HostStatus text=\"Connect\"");
 
                 app.SendToApp();
-                AppSession.WaitFor("txtStatus_HostStatus text=\"(Error|Disconnect)\"");
-                AppSession.WaitFor("txtStatus_HostStatus text=\"Connect\"");
-
                 app.SendToApp(0x02, 152, 0x04);
-                AppSession.WaitFor("linearLayout_Flipper background=#FFFF0000");
+                string strScreen = AppSession.WaitFor("linearLayout_Flipper background=#FFFF0000");
+                Assert.DoesNotContain("toast: Host Disconnect", strScreen);
             }
         }
 

@@ -40,7 +40,7 @@ namespace AirScreen.Tests
         }
 
         [Fact]
-        public void Setting_CancelAndAnUnparsablePortChangeNothing()
+        public void Setting_CancelChangesNothingAndAnUnparsablePortKeepsTheScreenOpen()
         {
             using (AppSession app = new AppSession())
             {
@@ -56,6 +56,8 @@ namespace AirScreen.Tests
                 Device.SetText("txtHostPortNo", "2");
                 Device.SetText("txtLocalPortNo", "port");
                 Device.Click("btnSave");
+                AppSession.WaitFor("== SettingActivity ==(.|\n)*txtHostPortNo text=\"2\"(.|\n)*txtLocalPortNo text=\"port\"(.|\n)*toast: Setting Data Error");
+                Device.Click("btnCancel");
                 string strScreen = AppSession.WaitFor("== MainActivity ==");
 
                 Assert.Contains("txtStatus_HostPort text=\"" + app.HostPort + "\"", strScreen);
@@ -123,12 +125,14 @@ namespace AirScreen.Tests
         }
 
         [Fact]
-        public void Closing_StopsTheRegistrationAndFreesTheLocalPort()
+        public void Closing_StopsTheRegistrationAndFreesTheLocalPortAndTheMulticastLock()
         {
             AppSession app = new AppSession();
             app.Receive(d => d[0] == 0x06);
+            Assert.Equal(1, Device.MulticastLocksHeld);
 
             Device.Close();
+            Assert.Equal(0, Device.MulticastLocksHeld);
             Thread.Sleep(200);
             while (app.Host.Available > 0)
             {
